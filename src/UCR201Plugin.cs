@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Plugininterface;
 using System.Threading;
 using System.Globalization;
+using Pendant;
 
 
 namespace Plugins
@@ -16,20 +17,20 @@ namespace Plugins
 
 //LCD beállítása,    
         public int UCR201Settings(int LEDTime, int LCDTime, int LCDBrightness, int RFCh,int Region)
-    {return 0;}
+    {return Dongle.Current.Settings(LEDTime, LCDTime, LCDBrightness, RFCh, Region);}
     
 //Sor kiirataasa lépasa LCD,       
         public int UCR201Display(int Line, char[] Txt, int InvStart, int InvStop)
-    {return 0;}
+    {return Dongle.Current.Display(Line, Txt, InvStart, InvStop);}
 //Csatlakozás LCD
         public int UCR201Open()
-    {return 0;} 
+    {return Dongle.Current.Open();} 
 //Lecsatlakozás LCD-ről
         public int UCR201Close()
-    {return 0;}   
+    {return Dongle.Current.Close();}   
 //LCD állapot                        
         public int UCR201Status(ref int Keyboard, ref int MPG, ref bool RFConnect, ref int RFSignal)
-    {return 0;}
+    {return Dongle.Current.Status(ref Keyboard, ref MPG, ref RFConnect, ref RFSignal);}
     
     }
 
