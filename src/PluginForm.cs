@@ -14,7 +14,7 @@ namespace Plugins
         public Label label3 = new Label();             // MPG mode
         public Label label4 = new Label();             // last error of Loop_in_main
         public Label label5 = new Label();             // jog axis and speed choice
-        public Label label20 = new Label();            // ms between loop passes
+        public Label label20 = new Label();            // ms from Loop_in_main's stopwatch
 
         public PluginForm(UCCNCplugin Pluginmain)
         {
