@@ -170,10 +170,13 @@ namespace Plugins
                 RFconnectL = RFconnect;
                 return true;
             }
-            // A nonzero status skips this poll entirely. RFconnectL is still synced so that no
-            // false connect or disconnect edge is seen on the next poll.
+            // A nonzero status skips this poll, but stops a continuous jog, because the search that
+            // follows sends no deltas to stop it. RFconnectL is still synced so that no false
+            // connect or disconnect edge is seen on the next poll.
             if ((myform.UCR201Status(ref LongP, ref ShortP, ref boolP, ref RFrssi))>0) //csomagvesztes, ideiglenesen kimaradhat
             {
+                if (myform.MPGmode == 1)
+                    UC.JogOnSpeed(EncJogAxis, false, 0);
                 RFconnectL = RFconnect;
                 return true;
             }

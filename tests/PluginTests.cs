@@ -129,7 +129,7 @@ public class PluginTests
     }
 
     [Fact]
-    public void Continuous_jog_follows_the_wheel_and_stops_when_the_link_is_lost_for_more_than_5_polls()
+    public void Continuous_jog_follows_the_wheel_and_stops_when_the_link_is_lost_for_more_than_5_polls_or_the_dongle_fails()
     {
         Host host = new Host();
         host.Pendant.Wheel = 32766;
@@ -147,6 +147,13 @@ public class PluginTests
         }
         Assert.Equal("JogOnSpeed 0 False 80", host.Actions().Last());
         host.Pendant.Wheel += 4;
+        host.Pass();
+        Assert.Equal("JogOnSpeed 0 False 0", host.Actions().Last());
+
+        host.Pendant.InReach = true;
+        host.Pendant.Wheel += 4;
+        host.Pass();
+        host.Pendant.Plugged = false;
         host.Pass();
         Assert.Equal("JogOnSpeed 0 False 0", host.Actions().Last());
     }
