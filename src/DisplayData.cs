@@ -208,7 +208,7 @@ namespace Plugins
                 else if (RFrssi < 0)
                     RFant = 0;
                 else
-                    RFant = (int)RFrssi;
+                    RFant = RFrssi;
             }
             else
                 RFant = 500;
@@ -337,10 +337,10 @@ namespace Plugins
                         {
                             Summa += MPGStepCount[i];
                         }
-                        MPGVel = (double)Summa / (double)MPGFilter;
+                        MPGVel = (double)Summa / MPGFilter;
                     }
                     else
-                        MPGVel = (double)MPGStepCount[0];
+                        MPGVel = MPGStepCount[0];
 
                     // Speed is average delta * multiplier * speed% / 100, clamped to ±100. For
                     // example, an average of 4 with a multiplier of 5 at 100% gives 20. The sign
@@ -385,11 +385,11 @@ namespace Plugins
                 }
                 if (MPG > 0)
                 {
-                    UC.AddLinearMoveRel(EncJogAxis, GetAxisStepPer(EncJogAxis), (int)Math.Abs(MPG), GetMPGSpeed(), false);
+                    UC.AddLinearMoveRel(EncJogAxis, GetAxisStepPer(EncJogAxis), Math.Abs(MPG), GetMPGSpeed(), false);
                 }
                 if (MPG < 0)
                 {
-                    UC.AddLinearMoveRel(EncJogAxis, GetAxisStepPer(EncJogAxis), (int)Math.Abs(MPG), GetMPGSpeed(), true);
+                    UC.AddLinearMoveRel(EncJogAxis, GetAxisStepPer(EncJogAxis), Math.Abs(MPG), GetMPGSpeed(), true);
                 }
             }
             // Pseudo-axes 6 and 7 turn the wheel into button presses, one call per poll regardless

@@ -266,7 +266,7 @@ public class UCCNCplugin
                             {
                                 if (!(myform.IsDisposed))
                                 {
-                                    myform.label4.Text = err.Message.ToString();
+                                    myform.label4.Text = err.Message;
                                 }
                             }
                     }
