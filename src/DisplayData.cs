@@ -160,9 +160,9 @@ namespace Plugins
         /// </summary>
         public bool GetDisplayStatus() 
         {
-            long LongP = 0;
-            short ShortP = 0;
-            bool boolP = false;
+            long Keyboard = 0;
+            short MPGCounter = 0;
+            bool RFLink = false;
             int RFrssi=0;
 
             if (myform == null)
@@ -173,14 +173,14 @@ namespace Plugins
             // A nonzero status skips this poll, but stops a continuous jog, because the search that
             // follows sends no deltas to stop it. RFconnectL is still synced so that no false
             // connect or disconnect edge is seen on the next poll.
-            if ((myform.UCR201Status(ref LongP, ref ShortP, ref boolP, ref RFrssi))>0) //csomagvesztes, ideiglenesen kimaradhat
+            if ((myform.UCR201Status(ref Keyboard, ref MPGCounter, ref RFLink, ref RFrssi))>0) //csomagvesztes, ideiglenesen kimaradhat
             {
                 if (myform.MPGmode == 1)
                     UC.JogOnSpeed(EncJogAxis, false, 0);
                 RFconnectL = RFconnect;
                 return true;
             }
-            if (boolP == false)
+            if (RFLink == false)
             {
                 // The link is declared lost only after more than 5 consecutive polls without it,
                 // so a few dropped packets don't stop jogging. A single good poll restores the
@@ -214,7 +214,7 @@ namespace Plugins
                 RFant = 500;
 
             if ((RFconnect == true) && (USBState == 1))
-                KeyKod = LongP;
+                KeyKod = Keyboard;
             else
                 KeyKod = 0;
 
@@ -223,15 +223,15 @@ namespace Plugins
             // The delta is later divided by 4, so only whole detents count.
             if ((myform.MPGmode == 2) || (EncJogAxis == 6) || (EncJogAxis == 7))
             {
-                ShortP+=2;
-                ShortP = (short)(ShortP>>2);
-                ShortP = (short)(ShortP<<2);
+                MPGCounter+=2;
+                MPGCounter = (short)(MPGCounter>>2);
+                MPGCounter = (short)(MPGCounter<<2);
             }
             // On the poll where the link comes back, the baseline is reset to the current count so
             // that the first delta is not a jump.
             if (!RFconnectL && RFconnect)
             {
-                MPGL = ShortP;
+                MPGL = MPGCounter;
             }
 
             if (RFconnect)
@@ -240,8 +240,8 @@ namespace Plugins
                 {
                     // The int result is cast back to short, so a counter wrap still gives the
                     // small true delta. For example, going from 32767 to -32768 yields 1.
-                    MPG = (short)(ShortP - MPGL);
-                    MPGL = ShortP;
+                    MPG = (short)(MPGCounter - MPGL);
+                    MPGL = MPGCounter;
                 }
                 else if (MPGEnableButton == 1)
                 {
@@ -249,8 +249,8 @@ namespace Plugins
                     // both held.
                     if ((KeyKod & (2 << 17)) > 0)
                     {
-                        MPG = (short)(ShortP - MPGL);
-                        MPGL = ShortP;
+                        MPG = (short)(MPGCounter - MPGL);
+                        MPGL = MPGCounter;
                     }
                     else
                     {
@@ -258,33 +258,33 @@ namespace Plugins
                         // released, so turning the wheel then does not produce a burst of motion
                         // when the button is pressed.
                         MPG = 0;
-                        MPGL = ShortP;
+                        MPGL = MPGCounter;
                     }
                 }
                 else if (MPGEnableButton == 2)
                 {
                     if ((KeyKod & (2 << 16)) > 0)
                     {
-                        MPG = (short)(ShortP - MPGL);
-                        MPGL = ShortP;
+                        MPG = (short)(MPGCounter - MPGL);
+                        MPGL = MPGCounter;
                     }
                     else
                     {
                         MPG = 0;
-                        MPGL = ShortP;
+                        MPGL = MPGCounter;
                     }
                 }
                 else
                 {
                     if (((KeyKod & (2 << 17)) > 0) && ((KeyKod & (2 << 16)) > 0))
                     {
-                        MPG = (short)(ShortP - MPGL);
-                        MPGL = ShortP;
+                        MPG = (short)(MPGCounter - MPGL);
+                        MPGL = MPGCounter;
                     }
                     else
                     {
                         MPG = 0;
-                        MPGL = ShortP;
+                        MPGL = MPGCounter;
                     }
                 }
             }
